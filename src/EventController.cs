@@ -1123,12 +1123,8 @@ public class EventController : MonoBehaviour
 		if(float.TryParse(context, out f)) {
 			FullImage.BroadcastMessage("Shake", SendMessageOptions.DontRequireReceiver);
 			iTween.ShakePosition (GameObject.Find ("CameraObject/Main Camera"), iTween.Hash ("x", 0.5f, "y", 0.5f, "time", f));
-			// Vibrates for 1 unit alongside the shake; StartVibrate also advances the event once
-			// here, and the timer below advances it again after f seconds.
+			// Vibrates for 1 unit alongside the shake; StartVibrate advances the event, once.
 			StartVibrate("1");
-			UniRx.Observable.Timer(System.TimeSpan.FromSeconds(f)).Subscribe(_ => {
-				SetEventNo();
-			});
 		} else {
 			SetEventNo();
 		}

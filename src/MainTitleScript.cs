@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using HomeMadeGames;
-using HomeMadeGames.Economy;
-using UnionAssets.FLE;
 using UniRx;
 
 public class MainTitleScript : MonoBehaviour {
