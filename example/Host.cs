@@ -65,7 +65,7 @@ public static class Host {
 			line.Append(" [").Append(null != image.sprite ? image.sprite.name : string.Empty).Append(']');
 		}
 		Button button = go.GetComponent<Button>();
-		if (null != button && !button.interactable) {
+		if (null != button && (!button.interactable || !button.enabled)) {
 			line.Append(" (off)");
 		}
 		Console.WriteLine(line);

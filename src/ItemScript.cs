@@ -343,8 +343,6 @@ public class ItemScript : MonoBehaviour {
 					MatchDetail.SetActive(false);
 					//使うボタンを消してー
 					ItemBtn.SetActive(false);
-					//完成画面出してー
-					MatchEnd.SetActive(true);
 						
 					//アイテム欄のアイテムたちの画像パス
 					Sprite[] itemImgs = Resources.LoadAll<Sprite>("img/item/item");
@@ -377,6 +375,9 @@ public class ItemScript : MonoBehaviour {
 
 					//完成ファイルを押した状態にする
 					SelectItem(matched_item);
+
+					//完成画面出してー
+					MatchEnd.SetActive(true);
 
 					//完成したアイテムの場所にしてーー
 					select_item_key = matched_item;

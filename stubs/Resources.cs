@@ -23,7 +23,9 @@ namespace UnityEngine {
 
 		static string FullPath(string path) { return Path.Combine(Engine.ResourcesPath, path); }
 
+		// Without a type: a data asset, a prefab, or the art under Background/ (textures).
 		public static Object Load(string path) {
+			if (path.StartsWith("Background/") && !File.Exists(FullPath(path + ".prefab"))) return Load<Texture2D>(path);
 			return (Object)Cached(path, () => File.Exists(FullPath(path + ".asset")) ? LoadAsset(FullPath(path + ".asset"))
 				: File.Exists(FullPath(path + ".prefab")) ? LoadPrefab(FullPath(path + ".prefab")) : null);
 		}

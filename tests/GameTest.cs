@@ -15,7 +15,7 @@ public abstract class GameTest : IDisposable {
 
 	protected GameTest() {
 		Engine.Reset();
-		Engine.PlayerPrefsPath = Path.Combine(Path.GetTempPath(), "horror-escape-tests", "PlayerPrefs.txt");
+		Engine.PlayerPrefsPath = Path.Combine(Path.GetTempPath(), "horror-escape-tests-" + Environment.ProcessId, "PlayerPrefs.txt");
 		PlayerPrefs.DeleteAll();
 		Restart();
 	}

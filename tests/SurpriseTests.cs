@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SurpriseTests : GameTest {
+
+	static string Count { get { return Find("Canvas/Header/Magatama/Text").GetComponent<Text>().text; } }
+
+	// the app was in the background for that many minutes
+	static void AwayFor(int minutes) {
+		PlayerPrefs.SetString("MagatamaPauseTime", DateTime.Now.AddMinutes(-minutes).Ticks.ToString());
+	}
+
+	[Fact]
+	public void MailArrivesInARoomAndCloses() {
+		Enter("SCENE_LOBBY");
+		Run("wait 59");
+		Assert.False(Find("MAIL"));
+		Run("wait 91");
+		Assert.Equal("うしろ", Find("MAIL/Text").GetComponent<Text>().text);
+		Assert.Equal(1, Data.MailNo);
+		Run("tap View/TEXT_LOBBY_POSTER");
+		Assert.False(Find("Canvas/Message"));
+		Run("send MAIL PushMail");
+		Assert.False(Find("MAIL/Text"));
+		Run("wait 1");
+		Assert.False(Find("MAIL"));
+		Assert.True(Data.CanTouchFlg && Data.CanPushUIFlg);
+	}
+
+	[Fact]
+	public void SurpriseIsDroppedWhileInputIsBusyAndTheWCBlindfolds() {
+		// the desk's image holds touch: the mail is dropped for the whole visit
+		Enter("SCENE_LOBBY");
+		Run("tap View/EVENT_LOBBY_DESK", "wait 150");
+		Assert.False(Find("MAIL"));
+		Run("send Manager PushFullImageBackBtn", "wait 150");
+		Assert.False(Find("MAIL"));
+		// the fifth mail
+		Data.MailNo = 4;
+		Enter("SCENE_LOBBY");
+		Run("wait 150");
+		Assert.Equal("ゆ　　　び", Find("MAIL/Text").GetComponent<Text>().text);
+		Assert.Contains("No:15", Output);
+		// an open popup holds the blindfold back
+		Enter("SCENE_WC");
+		Run("send Canvas OnItem", "wait 150");
+		Assert.False(Find("BLINDFOLD"));
+		Enter("SCENE_WC");
+		Run("wait 150");
+		Assert.False(Find("MAIL"));
+		Assert.True(Find("BLINDFOLD"));
+		Assert.Contains("No:4", Output);
+		Assert.False(Data.CanPushUIFlg);
+	}
+
+	[Fact]
+	public void ResumeRecoversMagatamaAndBringsAnOrb() {
+		Enter("SCENE_LOBBY");
+		Data.ReduceMagatama(4);
+		Run("pause", "wait 400");
+		Assert.Equal(1, Data.GetAllMagatama());
+		AwayFor(11);
+		Run("resume");
+		Assert.Equal("3", Count);
+		Assert.True(Find("ORB"));
+		// the minute left over counts on
+		Run("wait 241");
+		Assert.Equal("4", Count);
+	}
+
+	[Fact]
+	public void ResumeCapsRecoveryAndSkipsTheOrbAfterAnAdOverAPopupOrInAStory() {
+		Enter("SCENE_LOBBY");
+		Data.ReduceMagatama(1);
+		Data.IsAds = true;
+		Run("pause");
+		AwayFor(60 * 24);
+		Run("resume");
+		Assert.Equal(5, Data.GetAllMagatama());
+		Assert.False(Find("ORB"));
+		Assert.False(Data.IsAds);
+		Run("send Canvas OnItem", "pause", "resume");
+		Assert.False(Find("ORB"));
+		Run("send Canvas OnItem", "pause", "resume", "pause", "resume");
+		Assert.Single(Engine.Roots.Where(o => o.name == "ORB"));
+		Enter("SCENE_OP");
+		Run("pause", "resume");
+		Assert.False(Find("ORB"));
+	}
+
+	[Fact]
+	public void HeaderCountFollowsPickUpsAndPayments() {
+		Resources.Load<EventData>("Xml/Data/EventData").list.AddRange(new[] {
+			new EventData.Param { no = 1, event_key = "EVENT_PAY", event_content = "REDUCE_MAGATAMA", content = "2" },
+			new EventData.Param { no = 2, event_key = "EVENT_PAY", event_content = "END_EVENT", content = "" },
+		});
+		Enter("SCENE_LOBBY");
+		Assert.Equal("5", Count);
+		Run("tap View/MAGATAMA_LOBBY");
+		Assert.Equal("6", Count);
+		EventController manager = Find("Manager").GetComponent<EventController>();
+		manager.SetEvent("EVENT_PAY");
+		manager.StartEvent();
+		Run("wait 0.1");
+		Assert.Equal("4", Count);
+	}
+}
