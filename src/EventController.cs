@@ -287,7 +287,7 @@ public class EventController : MonoBehaviour
 		if (key.StartsWith ("TEXT_")) {
 			string mes = GameData.GetInstance().GetTextEventContext(key);
 			if(mes != string.Empty) {
-				DisplayMessage(mes, string.Empty);
+				DisplayMessage(mes, data.list.Find(p => p.event_key.Equals(key)).other);
 			} else {
 				Debug.LogError("あれーテキストキーないよー:" + key);
 			}

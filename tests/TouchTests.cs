@@ -127,11 +127,12 @@ public class TouchTests : GameTest {
 		Assert.Equal("「面会時間は午後八時まで」と書かれている。", Message);
 		Run("wait 1.6");
 		Assert.Null(Message);
-		// a press closes it while the UI is free
-		Run("tap View/TEXT_LOBBY_POSTER");
+		// "not" keeps it up until a press closes it while the UI is free
+		Enter("SCENE_EXAMINATION_ROOM");
+		Run("tap View/EVENT_EXAM_DESK", "send " + Desk + "TEXT_EXAM_CHART TouchEventCanMulti", "wait 4");
 		Data.CanPushUIFlg = false;
 		Run("send Canvas/Message NotActiveMessage");
-		Assert.Equal("「面会時間は午後八時まで」と書かれている。", Message);
+		Assert.Equal("カルテには知らない名前が並んでいる。", Message);
 		Data.CanPushUIFlg = true;
 		Run("send Canvas/Message NotActiveMessage");
 		Assert.Null(Message);
