@@ -8,7 +8,9 @@ public static class Program {
 		Scenes.Boot();
 		string line;
 		while (null != (line = Console.ReadLine())) {
-			Console.WriteLine("> " + line);
+			if (Console.IsInputRedirected) {
+				Console.WriteLine("> " + line);
+			}
 			if (!Host.Run(line)) {
 				break;
 			}
