@@ -18,6 +18,15 @@ public class ExitScript : MonoBehaviour {
 		GlobalObject.LoadLevelWithString("Black", string.Empty);
     }
 
+    /// <summary>
+    /// Retry starts a fresh round: the Black scene goes on to the mini game with "minigame".
+    /// </summary>
+    public void OnRetry()
+    {
+        GameData.GetInstance().SetMiniGameInitData();
+        GlobalObject.LoadLevelWithString("Black", "minigame");
+    }
+
 	public void PlaySE(string se_name)
 	{
 		SoundController.GetInstance().PlaySEWithVolume(se_name, 1.0f);

@@ -17,6 +17,8 @@ public class TitleController : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
+		//前のシーンのループ音(BGM)を止める
+		SoundController.GetInstance().StopBGM();
 		//ゲームからの遷移ならタイトルを出さずにゲームへ
 		if (GlobalObject.getInstance().StringParam.Equals("game")) {
 			Destroy(GameObject.Find("TitleMain"));

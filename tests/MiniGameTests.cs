@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -21,27 +22,44 @@ public class MiniGameTests : GameTest {
 	}
 
 	[Fact]
-	public void ARoundEndsAtTheThirdScalpel() {
+	public void ARoundIsPlayedByTouchesToItsEndAndAgain() {
 		StartMiniGame();
 		Assert.True(Find("Canvas/PREFAB_TUTORIAL"));
 		Assert.Contains("Sound: play 142", Output);
 		Run("send Canvas ClosePopup", "wait 1");
 		Assert.Equal("00:01", Timer());
+		// the flat Mortuary's coffin is one of the three, and no scare is on the way
+		Data.GetKeyPlaceList().Clear();
+		Data.GetEventPlaceList().Clear();
+		foreach (int no in new[] { 1, 5, 7 }) {
+			Data.SetKeyPlaceList(no);
+		}
 		string[] music = { "Sound: play 121", "Sound: play 143", "Sound: stop 143" };
 		int taken = 0;
 		foreach (int no in Data.GetKeyPlaceList().Keys.ToList()) {
+			MiniGameEventPlaceData.Param place = Places.Find(p => p.eventNo == no);
+			SceneData.Param scene = Data.GetMiniGameSceneDic().Values.First(s => s.place == place.eventPlace);
+			Run("send Canvas OnMap", "send Canvas/MapPop(Clone)/MAP_" + scene.floor + " PushFloorButton " + place.eventPlace, "wait 0.1");
+			string touch = "/" + scene.touch_prefab + "(Clone)/" + place.eventKey;
 			Clear();
-			Run("send Manager SetEvent " + EventKey(no), "send Manager StartEvent", "send Manager GetKey");
+			// the coffin is a button, and its opening waits for the placeholder's animation
+			Run((scene.camera_fov == 0 ? "send EventCanvas" + touch + " TouchEventInEventScene\nsend Manager AdvanceEvent" : "tap View" + touch).Split('\n'));
+			Run("send EventCanvas/PREFAB_KEY(Clone) TouchKey", "send EventCanvas/PREFAB_KEY(Clone) TouchKey");
+			Assert.Single(Regex.Matches(Output, "one-shot 153"));
 			Assert.Contains(music[taken++], Output);
 			Assert.True(Find("Canvas/Base/Key" + taken).GetComponent<Image>().enabled);
-			Assert.True(Find("Effect01(Clone)"));
+			Run("send Manager OnReturnBtnFromEventCanvas", "wait 0.3");
 		}
 		Assert.False(Data.CanPushUIFlg);
 		Assert.False(Find("Canvas/MiniGameEnd"));
 		string stopped = Timer();
 		Run("wait 2");
-		Assert.True(Find("Canvas/MiniGameEnd"));
 		Assert.Equal(stopped, Timer());
+		Run("send Canvas/MiniGameEnd/RetryBtn OnRetry", "wait 0.1");
+		Assert.True(Find("Canvas/PREFAB_TUTORIAL"));
+		Assert.Equal(3, Data.GetKeyPlaceList().Count);
+		Assert.DoesNotContain(true, Data.GetKeyPlaceList().Values);
+		Assert.Equal(0, Data.PlayTime);
 	}
 
 	[Fact]
@@ -139,6 +157,7 @@ public class MiniGameTests : GameTest {
 		Assert.Equal("MG_MORTUARY_COFFIN_CLOSE", Find("Manager").GetComponent<MiniGameManager>().backBtnEvent);
 		Run("send Manager OnReturnBtnFromEventCanvas");
 		Assert.Contains("Sound: one-shot 51", Output);
+		Assert.Equal("mg_mortuary_coffin", EventImage().sprite.name);
 		Assert.Equal("", Find("Manager").GetComponent<MiniGameManager>().backBtnEvent);
 		Assert.False(Find("EventCanvas/EventCanvasBackBtn"));
 	}
@@ -183,10 +202,7 @@ public class MiniGameTests : GameTest {
 		Clear();
 		Run("send Canvas OnExit", "send Canvas/ExitPop(Clone) OnYes", "wait 0.1");
 		Assert.True(Find("TitleMain/MiniGameBtn"));
+		Assert.Contains("Sound: stop 142", Output);
 		Assert.Contains("Sound: play 140", Output);
-		// "minigame" goes on to a new round
-		GlobalObject.LoadLevelWithString("Black", "minigame");
-		Run("wait 0.1");
-		Assert.True(Find("Canvas/PREFAB_TUTORIAL"));
 	}
 }

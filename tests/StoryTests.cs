@@ -36,6 +36,7 @@ public class StoryTests : GameTest {
 		Run("wait 5");
 		Assert.Equal("SCENE_LOBBY", Data.SceneString);
 		Assert.Equal("受付", TextOf("Canvas/RoomName(Clone)/Text"));
+		Assert.Contains("Sound: stop 141", Output);
 	}
 
 	[Fact]
