@@ -55,9 +55,9 @@ public class InventoryTests : GameTest {
 		Run(Press("CloseItemPopup"));
 		Assert.Contains("Sound: one-shot 27", Output);
 		Assert.False(Find("Canvas/Header/ItemBtn/Icon").GetComponent<Image>().enabled);
-		// another item in use: the door's event goes on
+		// another item in use: the door's event goes on, and a held key is hinted at
 		Run("wait 0.2", "send Canvas OnItem", Pick("item_brush"), Press("PushItemUse"), "wait 0.2", "tap View/EVENT_STAFF_ROOM_DOOR");
-		Assert.Equal("鍵がかかっている。", Text("Canvas/Message/Text"));
+		Assert.Equal("鍵がかかっている。受付の鍵が合いそうだ。", Text("Canvas/Message/Text"));
 	}
 
 	[Fact]
@@ -65,8 +65,9 @@ public class InventoryTests : GameTest {
 		Data.SetItemGet("item_staffroom_key");
 		Data.SetItemGet("item_brush");
 		Data.SetItemGet("item_charm");
-		Enter("SCENE_LOBBY");
-		Run("send Canvas OnItem", Pick("item_charm"), Press("PushItemMatch"));
+		// over the desk's close-up, which its event leaves open
+		Enter("SCENE_EXAMINATION_ROOM");
+		Run("tap View/EVENT_EXAM_DESK", "send Canvas OnItem", Pick("item_charm"), Press("PushItemMatch"));
 		Assert.False(Find(Pop + "/ItemDetail"));
 		Assert.Equal("白紙のお札", Text(Pop + "/MatchDetail/Before/Text"));
 		Assert.Equal("item_back", Sprite(Pop + "/ItemBtn/Use"));
@@ -89,6 +90,10 @@ public class InventoryTests : GameTest {
 		Assert.Equal("", Data.SetItem);
 		Assert.False(Find(Pop + "/ItemListBack/item_charm"));
 		Assert.Equal("icon_item_amulet", Sprite(Pop + "/ItemListBack/item_amulet"));
+		Run("wait 3.1");
+		Assert.True(Data.IsAchievement("2"));
+		Assert.True(Find("FullImgCanvas/PREFAB_EXAM_DESK"));
+		Assert.True(Find("FullImgCanvas/BackBtn"));
 	}
 
 	[Fact]

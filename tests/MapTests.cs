@@ -23,7 +23,7 @@ public class MapTests : GameTest {
 	}
 
 	[Fact]
-	public void TheMapButtonComesWithTheMapAndEventsCanLockIt() {
+	public void TheMapButtonComesWithTheMap() {
 		Data.SetEventFlg("FLG_STAFF_ROOM_OPEN");
 		Enter("SCENE_STAFF_ROOM");
 		Assert.False(Find("Canvas/Header/MapBtn"));
@@ -33,16 +33,6 @@ public class MapTests : GameTest {
 		Assert.True(MapButtonPressable());
 		// still the same room: nothing was reloaded
 		Assert.DoesNotContain("Analytics: screen", Output);
-		EventData data = Resources.Load<EventData>("Xml/Data/EventData");
-		data.list.Add(new EventData.Param { no = 1, event_key = "EVENT_TEST_MAP", event_content = "IMPOSSIBLE_MAP" });
-		data.list.Add(new EventData.Param { no = 2, event_key = "EVENT_TEST_MAP", event_content = "MESSAGE", content = "…" });
-		data.list.Add(new EventData.Param { no = 3, event_key = "EVENT_TEST_MAP", event_content = "END_EVENT", content = "map" });
-		Find("Manager").GetComponent<EventController>().SetEvent("EVENT_TEST_MAP");
-		Find("Manager").GetComponent<EventController>().StartEvent();
-		Assert.False(MapButtonPressable());
-		Run("wait 4");
-		Assert.True(Data.CanTouchFlg);
-		Assert.False(MapButtonPressable());
 	}
 
 	[Fact]

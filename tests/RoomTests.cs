@@ -94,63 +94,28 @@ public class RoomTests : GameTest {
 	}
 
 	[Fact]
-	public void FullImageAndItsChecks() {
-		Event("T", "FULL_IMAGE|lobby_desk|Lobby", "CHECK_FULL_IMAGE|lobby_desk|4", "CHECK_FULL_IMAGE|exam_desk|5", "MESSAGE|no|not",
-			"SET_SPRITE|FullImgCanvas/Image|ExaminationRoom,exam_desk", "CHECK_FULL_IMAGE|exam_desk|4", "NOT_FULL_IMAGE", "CHECK_FULL_IMAGE||10",
-			"MESSAGE|no|not", "FULL_IMAGE|lobby_desk|Lobby", "CREATE_PREFAB|PREFAB_BLACK|0");
-		Event("T_BACK", "DELETE_PREFAB|PREFAB_BLACK", "EVENT_END_AND_BACKBTN");
-		Enter("SCENE_LOBBY");
-		Play("T");
+	public void TheMirrorFlashesAFaceAndTheLightSometimesScares() {
+		Enter("SCENE_WC");
+		Run("tap View/EVENT_WC_MIRROR");
 		Image image = Find("FullImgCanvas/Image").GetComponent<Image>();
-		Assert.Null(Message);
+		Assert.Equal("wc_mirror", image.sprite.name);
 		Assert.True(image.enabled);
-		Assert.Equal("lobby_desk", image.sprite.name);
-		Assert.Equal("PREFAB_BLACK", Find("FullImgCanvas").transform.GetChild(0).name);
-		Play("T_BACK");
-		Assert.False(Find("FullImgCanvas/PREFAB_BLACK"));
-		Assert.True(Find("FullImgCanvas/BackBtn"));
-		Run("send Manager PushFullImageBackBtn");
+		Run("wait 0.6");
 		Assert.False(image.enabled);
-		Assert.False(Find("FullImgCanvas/BackBtn"));
-		// a flat room is its image: no back button, and back keeps it
-		Enter("SCENE_MORTUARY_DOOR");
-		Play("T_BACK");
-		Assert.False(Find("FullImgCanvas/BackBtn"));
-		Run("send Manager PushFullImageBackBtn");
-		Assert.True(Find("FullImgCanvas/Image").GetComponent<Image>().enabled);
-	}
-
-	[Fact]
-	public void ItemsAndFlagsJump() {
-		Event("T", "GET_ITEM|item_brush", "DISPLAY_ITEM|item_amulet|not", "CHECK_FLG|item_brush|5", "MESSAGE|no|not", "CHECK_NOT_FLG|FLG_T|4",
-			"SET_FLG|FLG_T", "CHECK_NOT_FLG|FLG_T|9", "MESSAGE|no|not", "CHECK_USE_ITEM|item_brush|T_USE", "MESSAGE|no|not",
-			"CHECK_FLG|item_brush|4", "MESSAGE|end|not");
-		Event("T_USE", "DELETE_ITEM|item_brush", "JUMP_EVENT|T|11");
-		Event("T_RND", "RANDUM_EVENT||3", "MESSAGE|stay|not", "MESSAGE|jump|not");
-		Data.SetItem = "item_brush";
-		Enter("SCENE_LOBBY");
-		Assert.True(Find("Canvas/Header/ItemBtn/Icon").GetComponent<Image>().enabled);
-		Play("T");
-		Assert.Equal("end", Message);
-		Assert.Contains("Sound: one-shot 113", Output);
-		Assert.Equal("item_amulet", Find("Canvas/Item/Image").GetComponent<Image>().sprite.name);
-		Assert.True(Data.GetEventFlg("FLG_T"));
-		Assert.False(Data.GetItem("item_brush"));
-		Assert.Equal("", Data.SetItem);
-		Assert.False(Find("Canvas/Header/ItemBtn/Icon").GetComponent<Image>().enabled);
-		int jumps = 0;
+		Assert.Equal("鏡の奥で何かが動いた気がする…", Message);
+		Enter("SCENE_EXAMINATION_ROOM");
+		Run("tap View/EVENT_EXAM_DESK");
+		int scares = 0;
 		for (int i = 0; i < 50; i++) {
-			Play("T_RND");
-			jumps += Message == "jump" ? 1 : 0;
+			Play("EVENT_EXAM_LIGHT");
+			scares += Message == "光の中に誰かが立っていた…" ? 1 : 0;
 		}
-		Assert.InRange(jumps, 2, 25);
+		Assert.InRange(scares, 2, 25);
 	}
 
 	[Fact]
 	public void CameraMovesAndShakeAdvancesOnce() {
 		Event("T", "VIEW_CHANGE|staff_room", "CAMERA_ROTATE_Y|90", "CAMERA_ZOOM|40", "CAMERA_SHAKE|0.5", "MESSAGE|after shake", "MESSAGE|next|not");
-		Event("T_ANIM", "CAMERA_ZOOM|80", "BLACK_OUT", "BLACK_IN", "VIBRATE|1", "CAMERA_ROTATE_ANIM_Y|180", "DELAY|1.5",
-			"CAMERA_ROTATE_ANIM_X|30", "DELAY|1.5", "END_EVENT|camera");
 		Enter("SCENE_LOBBY");
 		Play("T");
 		Transform cameraObject = Find("CameraObject").transform;
@@ -164,75 +129,52 @@ public class RoomTests : GameTest {
 		Assert.Equal("after shake", Message);
 		Run("wait 2.2");
 		Assert.Equal("next", Message);
-		Clear();
+		// the bed tilts the view down until its end levels it, the nurse call holds the map and vibrates when that is on
 		Data.IsVIBRATE = false;
-		Play("T_ANIM");
-		Assert.Contains("ズームじゃない:", Output);
-		Assert.True(Find("BLACK") && Find("BLACK_IN"));
-		Run("wait 4");
-		Assert.DoesNotContain("Handheld.Vibrate", Output);
+		Enter("SCENE_HOSPITAL_ROOM");
+		cameraObject = Find("CameraObject").transform;
+		Run("tap View/EVENT_HOSPITAL_BED", "wait 1.1");
 		Assert.Equal(30, cameraObject.eulerAngles.x, 2);
-		Assert.Equal(180, cameraObject.eulerAngles.y, 2);
-		Assert.Equal(40, camera.fieldOfView);
-		// an end without "camera" puts the room's view back, keeping the turn
-		Run("send Manager PushFullImageBackBtn");
-		Assert.Equal(60, camera.fieldOfView);
+		Run("wait 7");
 		Assert.Equal(0, cameraObject.eulerAngles.x, 2);
-		Assert.Equal(180, cameraObject.eulerAngles.y, 2);
-	}
-
-	[Fact]
-	public void SceneChangesAndEndOptions() {
-		Event("T_KEEP", "UI_BUTTON_FALSE", "SET_FLG|FLG_STAFF_ROOM_MAP", "UPDATE_UI|map", "IMPOSSIBLE_MAP", "END_EVENT|prefab,image,touch,uitouch,map");
-		Event("T_MOVE", "UI_BUTTON_TRUE", "CHANGE_SCENE|SCENE_WC", "UI_BUTTON_FALSE", "EVENT_END_AND_BACKBTN|touch,map");
-		Event("T_LOAD", "UI_BUTTON_TRUE", "EVENT_END_AND_BACKBTN|next", "LOAD_SCENE|SCENE_HOSPITAL_ROOM");
-		Enter("SCENE_EXAMINATION_ROOM");
-		Run("tap View/EVENT_EXAM_DESK");
-		Play("T_KEEP");
-		Button map = Find("Canvas/Header/MapBtn").GetComponent<Button>();
-		Assert.True(Find("FullImgCanvas/PREFAB_EXAM_DESK"));
-		Assert.True(Find("FullImgCanvas/Image").GetComponent<Image>().enabled);
+		Clear();
+		Button map = Find("Canvas").transform.FindChild("Header/MapBtn").GetComponent<Button>();
+		Run("tap View/EVENT_HOSPITAL_NURSE_CALL");
 		Assert.False(map.interactable);
-		Assert.False(Data.CanTouchFlg || Data.CanPushUIFlg);
-		Run("send Manager PushFullImageBackBtn");
-		Assert.False(Find("FullImgCanvas/PREFAB_EXAM_DESK"));
-		Assert.False(Find("FullImgCanvas/Image").GetComponent<Image>().enabled);
+		Assert.DoesNotContain("Handheld.Vibrate", Output);
+		Run("wait 6.2");
 		Assert.True(map.interactable);
-		Assert.True(Data.CanTouchFlg && Data.CanPushUIFlg);
-		Play("T_MOVE");
-		Assert.Equal("SCENE_WC", Data.SceneString);
-		Assert.False(map.interactable);
-		Assert.False(Data.CanPushUIFlg);
-		Assert.True(Data.CanTouchFlg);
-		Play("T_LOAD");
-		Run("wait 0.1");
-		Assert.Equal("病室", Text("Canvas/RoomName(Clone)/Text"));
-		Assert.Equal("SCENE_HOSPITAL_ROOM", Data.SceneString);
+		Assert.True(Data.IsAchievement("8"));
 	}
 
 	[Fact]
-	public void AchievementsArchivesAndMagatama() {
-		Event("T", "GET_ARCHIVE|archive_diary_1", "GET_ACHIEVEMENT|3", "SUBMIT_ACHIEVEMENT|3", "REDUCE_MAGATAMA|2", "SPECIAL_EVENT", "MESSAGE|end|not");
-		Event("T_ALL", "GET_ARCHIVE|archive_diary_6", "SUBMIT_ACHIEVEMENT|19", "END_EVENT");
-		for (int i = 2; i < 6; i++) {
+	public void TheAltarTakesMagatamaOnceAndCompletesTheDiary() {
+		for (int i = 1; i < 6; i++) {
 			Data.SetArchiveGet("archive_diary_" + i);
 		}
-		Enter("SCENE_LOBBY");
-		Play("T");
-		Assert.Equal("end", Message);
-		Assert.True(Data.IsAchievement("3"));
-		Assert.True(Data.GetArchive("archive_diary_1"));
-		Assert.Contains("Sound: one-shot 25 (volume 1)", Output);
-		Assert.Contains("Analytics: event GameCenterAchievement/Unlocked/No:3/1", Output);
-		Assert.DoesNotContain("Play Games", Output);
-		Assert.DoesNotContain("No:12", Output);
-		Assert.Equal("3", Text("Canvas/Header/Magatama/Text"));
-		// signed in, the unlock goes to Play Games too; the last page completes the diary and the archive
+		Enter("SCENE_MORTUARY_DOOR");
+		Assert.False(Data.CanPushUIFlg);
+		Run("wait 6.1");
+		// the player may choose: the map, or the offering
+		Assert.True(Data.CanPushUIFlg);
+		Assert.True(Data.IsAchievement("13"));
 		SA_Singleton<GooglePlayConnection>.Instance.Connect();
-		Play("T_ALL");
-		Assert.Contains("Analytics: event GameCenterAchievement/Unlocked/No:12/1", Output);
+		Run("send FullImgCanvas/PREFAB_MORTUARY_ALTAR/EVENT_MORTUARY_OFFER TouchEventInEventScene");
+		Assert.Equal("2", Text("Canvas/Header/Magatama/Text"));
+		Assert.True(Data.GetArchive("archive_diary_6"));
 		Assert.Contains("Play Games: achievement unlocked achievement_12", Output);
 		Assert.Contains("Play Games: achievement unlocked achievement_14", Output);
-		Assert.Contains("Play Games: achievement unlocked achievement_19", Output);
+		Run("wait 3.1");
+		Assert.True(Data.IsAchievement("11"));
+		Assert.Contains("Play Games: achievement unlocked achievement_11", Output);
+		Assert.False(Find("FullImgCanvas/PREFAB_MORTUARY_ALTAR"));
+		Assert.True(Find("FullImgCanvas/Image").GetComponent<Image>().enabled);
+		Assert.True(Data.CanPushUIFlg);
+		Clear();
+		Enter("SCENE_MORTUARY_DOOR");
+		Run("wait 3.1");
+		Assert.False(Find("FullImgCanvas/PREFAB_MORTUARY_ALTAR"));
+		Assert.DoesNotContain("No:13", Output);
+		Assert.True(Data.CanPushUIFlg);
 	}
 }

@@ -70,9 +70,9 @@ public class StoryTests : GameTest {
 
 	[Fact]
 	public void AmuletLeadsToTheBestEndingWhichCompletesTheRate() {
-		// every achievement but 14, which the best ending grants
-		foreach (string no in Data.GetAchievementDic().Keys.Where(no => no != "14")) {
-			Data.SetAchievement(no);
+		// every achievement that a shipped event grants; the best ending grants 14
+		foreach (EventData.Param step in Resources.Load<EventData>("Xml/Data/EventData").list.Where(p => p.event_content == "GET_ACHIEVEMENT")) {
+			Data.SetAchievement(step.content);
 		}
 		Data.SetItemGet("item_amulet");
 		Data.SetItem = "item_amulet";

@@ -90,21 +90,4 @@ public class SurpriseTests : GameTest {
 		Run("pause", "resume");
 		Assert.False(Find("ORB"));
 	}
-
-	[Fact]
-	public void HeaderCountFollowsPickUpsAndPayments() {
-		Resources.Load<EventData>("Xml/Data/EventData").list.AddRange(new[] {
-			new EventData.Param { no = 1, event_key = "EVENT_PAY", event_content = "REDUCE_MAGATAMA", content = "2" },
-			new EventData.Param { no = 2, event_key = "EVENT_PAY", event_content = "END_EVENT", content = "" },
-		});
-		Enter("SCENE_LOBBY");
-		Assert.Equal("5", Count);
-		Run("tap View/MAGATAMA_LOBBY");
-		Assert.Equal("6", Count);
-		EventController manager = Find("Manager").GetComponent<EventController>();
-		manager.SetEvent("EVENT_PAY");
-		manager.StartEvent();
-		Run("wait 0.1");
-		Assert.Equal("4", Count);
-	}
 }

@@ -91,18 +91,12 @@ public class TouchTests : GameTest {
 	}
 
 	[Fact]
-	public void CloseUpButtonsStartTheirEvents() {
+	public void CloseUpButtonsStartTheirEventsOneAtATime() {
 		Enter("SCENE_EXAMINATION_ROOM");
 		Run("tap View/EVENT_EXAM_DESK");
+		Image image = Find("FullImgCanvas/Image").GetComponent<Image>();
+		Assert.Equal("exam_desk", image.sprite.name);
 		Assert.True(Find("FullImgCanvas/BackBtn"));
-		Data.CanPushUIFlg = false;
-		Run("send " + Desk + "EVENT_EXAM_LIGHT TouchEventInEventSceneAtTouchOK");
-		Assert.Null(Message);
-		Data.CanPushUIFlg = true;
-		Run("send " + Desk + "EVENT_EXAM_LIGHT TouchEventInEventSceneAtTouchOK");
-		Assert.Equal("ライトが一瞬だけ点いた。", Message);
-		Run("send " + Desk + "TEXT_EXAM_CHART TouchEventCanMulti");
-		Assert.Equal("カルテには知らない名前が並んでいる。", Message);
 		// canTouchSec 3
 		Assert.True(Button("EVENT_EXAM_LIGHT").enabled);
 		Run("wait 3");
@@ -110,14 +104,25 @@ public class TouchTests : GameTest {
 		Run("send " + Desk + "EVENT_EXAM_DRAWER TouchEventInEventScene");
 		Assert.False(Button("EVENT_EXAM_DRAWER").enabled);
 		Assert.False(Find(Desk + "EVENT_EXAM_DRAWER").GetComponent<Image>().enabled);
+		Assert.Equal("exam_desk_open", image.sprite.name);
+		// while it runs, neither another button nor the header replaces it
+		Run("send " + Desk + "TEXT_EXAM_CHART TouchEventCanMulti", "send " + Desk + "EVENT_EXAM_XRAY TouchEventInEventSceneAtTouchOK", "send Canvas OnItem");
 		Assert.Equal("引き出しに筆が入っていた。", Message);
+		Assert.False(Find("Canvas/ItemPop"));
+		Assert.False(Find("FullImgCanvas/BackBtn"));
 		Run("wait 3.1");
 		// SET_FLG reaches the close-up: the drawer's not_flg is set
 		Assert.True(Data.GetItem("item_brush"));
+		Assert.True(Data.IsAchievement("6"));
 		Assert.False(Button("EVENT_EXAM_DRAWER").interactable);
+		Assert.True(Find("FullImgCanvas/BackBtn"));
 		Run("send " + Desk + "EVENT_EXAM_XRAY TouchEventAndDestoryInEventScene");
 		Assert.False(Find(Desk + "EVENT_EXAM_XRAY"));
 		Assert.Equal("レントゲン写真が床に落ちた。", Message);
+		// the desk opens on its open drawer from now on
+		Run("wait 3.1", "send Manager PushFullImageBackBtn", "tap View/EVENT_EXAM_DESK");
+		Assert.Equal("exam_desk_open", image.sprite.name);
+		Assert.True(Find("FullImgCanvas/BackBtn"));
 	}
 
 	[Fact]
@@ -171,6 +176,10 @@ public class TouchTests : GameTest {
 		Assert.True(Find("View/Lamp"));
 		Assert.Null(Message);
 		Run("tap View/EVENT_OPE_ROOM_BED", "wait 5");
+		Assert.True(Find("BLACK_IN"));
+		Assert.False(Find("BLACK"));
+		Assert.False(Data.GetEventFlg("FLG_OPE_ROOM_BED_GHOST"));
+		Run("wait 2.6");
 		Assert.True(Data.GetEventFlg("FLG_OPE_ROOM_BED_GHOST"));
 		Run("see View/EVENT_OPE_ROOM_GHOST");
 		Assert.Equal("……！", Message);
@@ -179,6 +188,8 @@ public class TouchTests : GameTest {
 		Run("wait 3.1");
 		Assert.True(Data.GetEventFlg("FLG_OPE_ROOM_BED_GHOST_END"));
 		Assert.True(Data.IsAchievement("5"));
+		// it turned the view round, and the end keeps the turn
+		Assert.Equal(180, Find("CameraObject").transform.eulerAngles.y, 2);
 		Enter("SCENE_OPE_ROOM");
 		Run("see View/EVENT_OPE_ROOM_GHOST");
 		Assert.True(Find("View/Lamp"));
