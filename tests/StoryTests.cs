@@ -62,9 +62,7 @@ public class StoryTests : GameTest {
 		Run("send " + Story + " PushDiagnosis");
 		Assert.Equal("御手洗から探索を始めたあなたは", TextOf(Story + "/Diagnosis/TypeTitle"));
 		Assert.Equal("慎重タイプ", TextOf(Story + "/Diagnosis/Type"));
-		Run("send " + Story + " PushTop");
-		Assert.True(Find("FullImgCanvas/ShareEDPop"));
-		Restart();
+		Run("send " + Story + " PushTop", "send FullImgCanvas/ShareEDPop OnYes", "wait 0.1");
 		Assert.True(Find("TitleMain/MiniGameBtn"));
 	}
 

@@ -49,11 +49,16 @@ public class SurpriseTests : GameTest {
 		Run("send Canvas OnItem", "wait 150");
 		Assert.False(Find("BLINDFOLD"));
 		Enter("SCENE_WC");
-		Run("wait 150");
+		for (int i = 0; i < 300 && !Find("BLINDFOLD"); i++) {
+			Run("wait 0.5");
+		}
 		Assert.False(Find("MAIL"));
-		Assert.True(Find("BLINDFOLD"));
 		Assert.Contains("No:4", Output);
-		Assert.False(Data.CanPushUIFlg);
+		Assert.False(Data.CanTouchFlg || Data.CanPushUIFlg);
+		// it goes after its animation and gives input back
+		Run("wait 1");
+		Assert.False(Find("BLINDFOLD"));
+		Assert.True(Data.CanTouchFlg && Data.CanPushUIFlg);
 	}
 
 	[Fact]

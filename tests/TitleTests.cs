@@ -44,7 +44,8 @@ public class TitleTests : GameTest {
 	public void TitleExtrasOpenTheirPopupsAndLinks() {
 		Run("send TitleMain PushConfig", "send TitleMain PushShare", "send TitleMain PushPotalSite", "send TitleMain PushLink");
 		Assert.True(Find("FullImgCanvas/ConfigPop"));
-		Assert.True(Find("FullImgCanvas/SharePop"));
+		Run("send FullImgCanvas/SharePop PushClose", "wait 0.1");
+		Assert.False(Find("FullImgCanvas/SharePop"));
 		Assert.Contains("OpenURL: https://portal.example/", Output);
 		Assert.Contains("OpenURL: market://details?id=", Output);
 		// signs in only the first time
@@ -88,5 +89,18 @@ public class TitleTests : GameTest {
 		Assert.Equal("staff_room_door", Find("View/Sphere").GetComponent<MeshRenderer>().material.mainTexture.name);
 		Assert.Equal(60, Find("CameraObject/Main Camera").GetComponent<Camera>().fieldOfView);
 		Assert.Equal(90, Find("CameraObject").transform.eulerAngles.y, 3);
+	}
+
+	[Fact]
+	public void ConfigTurnsVibrationOffAndOn() {
+		foreach (string on in new[] { "false", "true" }) {
+			Restart();
+			Run("send TitleMain PushConfig", "send FullImgCanvas/ConfigPop PushVibrate " + on, "send FullImgCanvas/ConfigPop PushClose", "wait 0.1");
+			Assert.False(Find("FullImgCanvas/ConfigPop"));
+			Clear();
+			Enter("SCENE_LOBBY");
+			Run("tap View/EVENT_LOBBY_EXIT");
+			Assert.Equal(on == "true", Output.Contains("Handheld.Vibrate"));
+		}
 	}
 }
