@@ -53,6 +53,8 @@ public class GameData {
 	public bool IsAds { get; set; }
 	public string MGameSceneString { get; set; }
 	public float PlayTime { get; set; }
+	//次の勾玉の回復までに数えた秒数(シーンをまたいで残す)
+	public float RecoveryCount { get; set; }
 
 	public static GameData GetInstance(){
 		if (null == instance) {

@@ -14,18 +14,17 @@ public class TimerController : MonoBehaviour {
 
 	public bool isCalculate = true;
 
-	//次の回復までに数えた秒数
-	private float count;
-
 	// Update is called once per frame
 	void Update () {
 		if (!isCalculate) {
 			return;
 		}
-		count += Time.deltaTime;
-		if (RECOVERY_SEC <= count) {
-			count -= RECOVERY_SEC;
-			GameData.GetInstance().RecoverFreeMagatama(1);
+		//次の回復までに数えた秒数はGameDataに残す(ルームの移動で0に戻らないように)
+		GameData data = GameData.GetInstance();
+		data.RecoveryCount += Time.deltaTime;
+		if (RECOVERY_SEC <= data.RecoveryCount) {
+			data.RecoveryCount -= RECOVERY_SEC;
+			data.RecoverFreeMagatama(1);
 		}
 	}
 
@@ -39,14 +38,14 @@ public class TimerController : MonoBehaviour {
 
 	//一時停止中に回復した分を足す
 	public void CalculateRocoveryTime(){
-		double sec = count;
+		double sec = GameData.GetInstance().RecoveryCount;
 		if (PlayerPrefs.HasKey(PAUSE_TIME_KEY)) {
 			sec += (DateTime.Now - new DateTime(long.Parse(PlayerPrefs.GetString(PAUSE_TIME_KEY)))).TotalSeconds;
 			PlayerPrefs.DeleteKey(PAUSE_TIME_KEY);
 		}
 		int recovery = (int)(sec / RECOVERY_SEC);
 		GameData.GetInstance().RecoverFreeMagatama(recovery);
-		count = (float)(sec - recovery * RECOVERY_SEC);
+		GameData.GetInstance().RecoveryCount = (float)(sec - recovery * RECOVERY_SEC);
 		isCalculate = true;
 	}
 }

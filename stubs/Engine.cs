@@ -17,7 +17,7 @@ namespace UnityEngine {
 		internal static readonly List<Action> resetters = new List<Action>();
 		internal static double now;
 		internal static string pendingLoad;
-		static bool holding;
+		static bool holding, paused;
 		static readonly List<Object> pending = new List<Object>();
 		static readonly List<KeyValuePair<Object, double>> delayed = new List<KeyValuePair<Object, double>>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -54,7 +54,9 @@ namespace UnityEngine {
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
+		// No frame runs while the app is in the background (between Pause(true) and Pause(false)).
 		public static void RunFrame() {
+			if (paused) return;
 			now += FrameSeconds;
 			foreach (Behaviour b in Behaviours()) {
 				if (!b.started && !b.destroyed && b.enabled && b.gameObject.activeInHierarchy) {
@@ -82,6 +84,7 @@ namespace UnityEngine {
 		}
 
 		public static void Pause(bool paused) {
+			Engine.paused = paused;
 			foreach (Behaviour b in Behaviours()) {
 				if (b.gameObject.activeInHierarchy) Call(b, "OnApplicationPause", paused);
 			}
@@ -101,7 +104,7 @@ namespace UnityEngine {
 			scenes.Clear();
 			Resources.cache.Clear();
 			pendingLoad = null;
-			holding = false;
+			holding = paused = false;
 			now = 0;
 			GooglePlayConnection.State = GPConnectionState.STATE_DISCONNECTED;
 			foreach (Action reset in resetters) reset();

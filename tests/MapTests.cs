@@ -20,6 +20,10 @@ public class MapTests : GameTest {
 		Assert.Equal("StaffRoom", Data.DiagnosisPlace);
 		Assert.Equal("スタッフルーム", Find("Canvas/RoomName(Clone)/Text").GetComponent<Text>().text);
 		Assert.False(Find("Canvas/MapPop"));
+		// the ad's own return used up IsAds: the player's next return brings an orb
+		Assert.False(Data.IsAds);
+		Run("pause", "resume");
+		Assert.True(Find("ORB"));
 	}
 
 	[Fact]

@@ -65,13 +65,16 @@ public class SurpriseTests : GameTest {
 	public void ResumeRecoversMagatamaAndBringsAnOrb() {
 		Enter("SCENE_LOBBY");
 		Data.ReduceMagatama(4);
+		// in the background no frame runs: no mail comes, nothing recovers
 		Run("pause", "wait 400");
 		Assert.Equal(1, Data.GetAllMagatama());
+		Assert.False(Find("MAIL"));
 		AwayFor(11);
 		Run("resume");
 		Assert.Equal("3", Count);
 		Assert.True(Find("ORB"));
-		// the minute left over counts on
+		// the minute left over counts on, in another room too
+		Enter("SCENE_EXAMINATION_ROOM");
 		Run("wait 241");
 		Assert.Equal("4", Count);
 	}
