@@ -234,14 +234,14 @@ public class ItemScript : MonoBehaviour {
 				ItemListBack.transform.FindChild (select_item_key).GetComponent<Image>().color = new Color (1, 1, 1, 1);
 			}
 
-			//選んでいるアイテムをアイテム組み合わせをする前に選んだアイテムにし
-			select_item_key = match_item_key;
-			//アイテム組み合わせの対象アイテムをなくす
-			match_item_key = string.Empty;
+			//選んでいるアイテムをなくし、アイテム組み合わせをする前に選んだアイテムを選び直す(同じキーだと選択の解除になるため)
+			select_item_key = String.Empty;
 			//使うフラグがTrue
 			isUse = true;
 			//アイテムを選択をする
-			SelectItem (select_item_key);
+			SelectItem (match_item_key);
+			//アイテム組み合わせの対象アイテムをなくす
+			match_item_key = string.Empty;
 		}
 	}
 

@@ -97,16 +97,19 @@ public class InventoryTests : GameTest {
 	}
 
 	[Fact]
-	public void BackLeavesCombiningAndPushBackInMatchClearsTheSelection() {
+	public void BackLeavesCombiningOnTheItemInUseAndPushBackInMatchClearsTheSelection() {
 		Data.SetItemGet("item_brush");
 		Data.SetItemGet("item_charm");
+		Data.SetItem = "item_brush";
 		Enter("SCENE_LOBBY");
-		Run("send Canvas OnItem", Pick("item_brush"), Press("PushItemMatch"), Pick("item_charm"), Press("PushItemUse"));
-		Assert.True(Find(Pop));
+		Run("send Canvas OnItem", Press("PushItemMatch"), Pick("item_charm"), Press("PushItemUse"));
 		Assert.False(Find(Pop + "/MatchDetail"));
-		Assert.Equal("item_button_use", Find(Pop).transform.FindChild("ItemBtn/Use").GetComponent<Image>().sprite.name);
+		Assert.Equal("item_button_use", Sprite(Pop + "/ItemBtn/Use"));
 		Assert.False(Framed("item_charm"));
-		Run(Pick("item_brush"), Press("PushItemMatch"), Pick("item_charm"), Press("PushItemMatch"));
+		Assert.True(Framed("item_brush"));
+		Assert.Equal("筆", Text(Pop + "/ItemDetail/Name"));
+		Assert.Equal("item_brush", Data.SetItem);
+		Run(Press("PushItemMatch"), Pick("item_charm"), Press("PushItemMatch"));
 		Assert.True(Find(Pop + "/MatchEnd"));
 		Run(Press("PushBackInMatch"));
 		Assert.False(Find(Pop + "/MatchEnd"));
