@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -401,9 +402,8 @@ public class EventController : MonoBehaviour
 		} else if (define.EVE_DELETE_PREFAB.Equals (event_content)) {
 			DeletePrefab (event_dic [event_context_no].content);
 		} else if (define.EVE_UI_BUTTON_FALSE.Equals (event_content)) {
-			// The step type string is passed as option, so the popup is never closed by this path,
-			// as option is never empty.
-			SetPushingUiButton (false, event_dic [event_context_no].event_content);
+			// With no option in content, the open popup is closed.
+			SetPushingUiButton (false, event_dic [event_context_no].content);
 		} else if (define.EVE_UI_BUTTON_TRUE.Equals (event_content)) {
 			SetPushingUiButton (true, string.Empty);
 		} else if (define.EVE_LOAD_SCENE.Equals (event_content)) {
@@ -605,12 +605,12 @@ public class EventController : MonoBehaviour
 	{
 		// The event advances only when this timer fires; a non-numeric context throws here and the
 		// event stalls.
-		UniRx.Observable.Timer(System.TimeSpan.FromSeconds( float.Parse(context) )).Subscribe(_ => {
+		UniRx.Observable.Timer(System.TimeSpan.FromSeconds( float.Parse(context, CultureInfo.InvariantCulture) )).Subscribe(_ => {
 			SetEventNo();
 
 		});
 
-		UniRx.Observable.Timer(System.TimeSpan.FromSeconds( float.Parse(context) )).Subscribe(_ => {
+		UniRx.Observable.Timer(System.TimeSpan.FromSeconds( float.Parse(context, CultureInfo.InvariantCulture) )).Subscribe(_ => {
 			Debug.Log("SetEventNo2");
 
 		});
@@ -997,12 +997,12 @@ public class EventController : MonoBehaviour
 
 	private void CheckFlg(string flg_name, string hasFlg_no) {
 		if (flg_name.Contains("item_")) {
-			if (null != hasFlg_no && GameData.GetInstance().GetItem(flg_name)) {
+			if (null != hasFlg_no && !GameData.GetInstance().GetItem(flg_name)) {
 				Debug.Log("次にすすまない");
 				event_context_no = int.Parse(hasFlg_no) - 1;
 			}
 		} else if (flg_name.Contains("FLG_")) {
-			if (null != hasFlg_no && GameData.GetInstance().GetEventFlg(flg_name)) {
+			if (null != hasFlg_no && !GameData.GetInstance().GetEventFlg(flg_name)) {
 				event_context_no = int.Parse(hasFlg_no) - 1;
 			} 
 		}	

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UniRx;
 
 /// <summary>
@@ -76,11 +77,11 @@ public class EventScript : MonoBehaviour {
 
     }
 
-    private void DisplayText() {
+    private void DisplayText(int no) {
 
         Animator animator = Text.GetComponent<Animator>();
         animator.Play("Anim_event_text_open", 0, 0);
-        Text.GetComponent<Text>().text = event_dic[event_context_no].content;
+        Text.GetComponent<Text>().text = event_dic[no].content;
 
     }
 
@@ -112,12 +113,13 @@ public class EventScript : MonoBehaviour {
                 Animator animator = Text.GetComponent<Animator>();
                 animator.Play("Anim_event_text_close", 0, 0);
 
-                // The text view first plays its close animation; the new line is set only after
-                // 0.5 s, when the open animation starts again.
+                // The text view first plays its close animation; this step's line is set only
+                // after 0.5 s, when the open animation starts again.
+                int no = event_context_no;
                 Observable.Timer(TimeSpan.FromSeconds(0.5))
                     .Subscribe(_ => {
-                        DisplayText();
-                  });
+                        DisplayText(no);
+                  }).AddTo(this);
 
             } else if (content.Equals("BACK_DELETE")) {
 
@@ -126,7 +128,7 @@ public class EventScript : MonoBehaviour {
                 Observable.Timer(TimeSpan.FromSeconds(0.5))
                     .Subscribe(_ => {
                         Text.SetActive(false);
-                    });
+                    }).AddTo(this);
 
                 // The plain background is swapped for the animated one at once, while the text
                 // view is hidden only after its close animation; the next step follows after 3 s.
@@ -136,7 +138,7 @@ public class EventScript : MonoBehaviour {
                 Observable.Timer(TimeSpan.FromSeconds(3))
                     .Subscribe(_ => {
                         PushDisplay();
-                    });
+                    }).AddTo(this);
 
             } else if (content.Equals("TEXT")) {
 
@@ -155,7 +157,7 @@ public class EventScript : MonoBehaviour {
                 Observable.Timer(TimeSpan.FromSeconds(0.3))
                     .Subscribe(_ => {
                         PushDisplay();
-                    });
+                    }).AddTo(this);
 
             } else if (content.Equals("BLACK_IN")) {
 
@@ -167,7 +169,7 @@ public class EventScript : MonoBehaviour {
                 Observable.Timer(TimeSpan.FromSeconds(2))
                     .Subscribe(_ => {
                         PushDisplay();
-                    });
+                    }).AddTo(this);
 
             } else if (content.Equals("BLACK_FADE")) {
   
@@ -179,7 +181,7 @@ public class EventScript : MonoBehaviour {
                 Observable.Timer(TimeSpan.FromSeconds(2))
                     .Subscribe(_ => {
                         PushDisplay();
-                    });
+                    }).AddTo(this);
 
             } else if (content.Equals("FULL_IMAGE")) {
 
@@ -197,10 +199,10 @@ public class EventScript : MonoBehaviour {
                 // For DELAY the content field holds the wait in seconds, for example "1.5" waits
                 // one and a half seconds before the next step; float.Parse throws on text that is
                 // not a number.
-                Observable.Timer(TimeSpan.FromSeconds(float.Parse(event_dic[event_context_no].content)))
+                Observable.Timer(TimeSpan.FromSeconds(float.Parse(event_dic[event_context_no].content, CultureInfo.InvariantCulture)))
                     .Subscribe(_ => {
                         PushDisplay();
-                    });
+                    }).AddTo(this);
 
             } else if (content.Equals("LOAR")) {
 

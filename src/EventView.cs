@@ -37,7 +37,7 @@ public class EventView : MonoBehaviour {
             Observable.Timer(TimeSpan.FromSeconds(canTouchSec))
                 .Subscribe(_ => {
                     NotTouchSet();
-                });
+                }).AddTo(this);
         }
     }
 

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using System.Xml;
 using System.Xml.Serialization;
 using System;
+using System.Globalization;
 using UniRx;
 
 /// <summary>
@@ -519,9 +520,14 @@ public class MiniGameManager : MonoBehaviour
 		}
 
         // Runs after the canvas state is settled. SetHorrorEvent may start a new chain from inside
-        // this call.
+        // this call; that chain then holds touch and UI and goes on by itself.
+        string endEventKey = eventKey;
         SetKeyImg();
         SetHorrorEvent();
+        if (!endEventKey.Equals(eventKey))
+        {
+            return;
+        }
 
         //触れなくする
         if (strList.Contains("isNotTouch"))
@@ -690,9 +696,9 @@ public class MiniGameManager : MonoBehaviour
         {
             //イベント変更が必要な場合はここで変更して起動
             SetEvent(backBtnEvent);
-            StartEvent();
-            // Cleared after StartEvent returns.
+            // Cleared before StartEvent, so a back button event that the chain sets stays.
             backBtnEvent = string.Empty;
+            StartEvent();
             return;
         }
 
@@ -831,12 +837,12 @@ public class MiniGameManager : MonoBehaviour
     private void PutDelay(string strDelaySec)
     {
         float delaySec = 0;
-        if(float.TryParse(strDelaySec, out delaySec))
+        if(float.TryParse(strDelaySec, NumberStyles.Float, CultureInfo.InvariantCulture, out delaySec))
         {
             Observable.Timer(TimeSpan.FromSeconds(delaySec)).Subscribe(_ =>
             {
                 AdvanceEvent();
-            });
+            }).AddTo(this);
         }
         else
         {

@@ -56,7 +56,11 @@ public class MiniGameUIManager : MonoBehaviour {
         //チェックし呼ばない
         if (!CheckCreateHeaderPopup())
         {
-            ClosePopup();
+            //開いているポップアップだけ閉じる
+            if (null != OpenPopup)
+            {
+                ClosePopup();
+            }
             return;
         }
 
@@ -79,7 +83,11 @@ public class MiniGameUIManager : MonoBehaviour {
         //チェックし呼ばない
         if (!CheckCreateHeaderPopup())
         {
-            ClosePopup();
+            //開いているポップアップだけ閉じる
+            if (null != OpenPopup)
+            {
+                ClosePopup();
+            }
             return;
         }
 

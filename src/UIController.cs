@@ -75,9 +75,11 @@ public class UIController : MonoBehaviour {
 
 	//開いたポップアップを消す
 	public void ClosePopup(bool isSE){
-		if (null != OpenPopup) {
-			Destroy(OpenPopup);
+		//開いていなければタッチもそのまま(イベント開始時など)
+		if (null == OpenPopup) {
+			return;
 		}
+		Destroy(OpenPopup);
 		OpenPopup = null;
 
 		if (isSE) {

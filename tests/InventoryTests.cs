@@ -14,6 +14,10 @@ public class InventoryTests : GameTest {
 
 	[Fact]
 	public void UsingTheKeyOpensTheStaffRoomDoor() {
+		// without the key the door is only locked
+		Enter("SCENE_STAFF_ROOM_DOOR");
+		Run("tap View/EVENT_STAFF_ROOM_DOOR");
+		Assert.Equal("鍵がかかっている。", Text("Canvas/Message/Text"));
 		Data.SetItemGet("item_staffroom_key");
 		Enter("SCENE_STAFF_ROOM_DOOR");
 		Run("send Canvas OnItem", Pick("item_staffroom_key"), Press("PushItemUse"), "wait 0.2");

@@ -139,10 +139,14 @@ public class MiniGameTests : GameTest {
 		Run("send Manager SetEvent MG_LOBBY_DESK", "send Manager StartEvent");
 		Assert.Equal(children, Find("EventCanvas").transform.childCount);
 
+		// the mirror's end step would go on; its scare holds input and runs to its own end
+		Resources.Load<EventData>("Xml/Data/MiniGameEventData").list.Find(p => p.event_key == "MG_WC_MIRROR" && p.no == 3).content = "isDspBackBtn,isNext";
+		Step("MG_WC_MIRROR", 4, "END_EVENT", "isDspBackBtn");
 		Run("send Manager OnReturnBtnFromEventCanvas", "wait 0.3", "send Manager SetEvent MG_WC_MIRROR", "send Manager StartEvent");
 		Assert.Contains("スタートイベント：MG_WC_MIRROR_HORROR", Output);
 		Assert.Contains("Sound: one-shot 60 (volume 0.8)", Output);
 		Assert.True(Data.GetEventPlaceList()[4]);
+		Assert.False(Data.CanTouchFlg || Data.CanPushUIFlg);
 		Run("wait 1.1");
 		Assert.True(Find("EventCanvas/EventCanvasBackBtn"));
 		Run("send Manager OnReturnBtnFromEventCanvas", "wait 0.3");

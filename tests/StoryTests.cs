@@ -25,9 +25,12 @@ public class StoryTests : GameTest {
 		Assert.False(Find("Canvas/Header"));
 		Run("wait 5");
 		Assert.Equal("夏の夜、僕たちは町外れの廃病院に肝試しに来た。", TextOf(Story + "/sText/Text"));
-		Run("send " + Story + " NextEvent", "wait 1");
+		// a second tap before the line shows: each line in its turn
+		Run("send " + Story + " NextEvent", "wait 0.2", "send " + Story + " NextEvent", "wait 0.4");
 		Assert.Equal("「ねえ、本当に入るの？」", TextOf(Story + "/Text"));
-		Run("send " + Story + " NextEvent", "wait 1", "send " + Story + " NextEvent", "wait 1");
+		Run("wait 1");
+		Assert.Equal("友人の声が、暗い廊下に響いた。", TextOf(Story + "/Text"));
+		Run("send " + Story + " NextEvent", "wait 1");
 		Assert.Equal("――その時、背後で扉の閉まる音がした。", TextOf(Story + "/sText/Text"));
 		Assert.True(Find(Story + "/Back_Amim"));
 		// a timed step ignores taps

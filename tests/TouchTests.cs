@@ -181,7 +181,9 @@ public class TouchTests : GameTest {
 		Assert.False(Data.GetEventFlg("FLG_OPE_ROOM_BED_GHOST"));
 		Run("wait 2.6");
 		Assert.True(Data.GetEventFlg("FLG_OPE_ROOM_BED_GHOST"));
-		Run("see View/EVENT_OPE_ROOM_GHOST");
+		// it closes the item list that was open
+		Run("send Canvas OnItem", "see View/EVENT_OPE_ROOM_GHOST");
+		Assert.False(Find("Canvas/ItemPop"));
 		Assert.Equal("……！", Message);
 		Assert.False(Find("View/Lamp"));
 		Assert.False(Find("View/EVENT_OPE_ROOM_GHOST"));
